@@ -407,6 +407,8 @@ namespace Pinger2009
                 MessageBox.Show("The IP you choosed is already pinging.", "Sorry");
                 return;
             }
+            // The timer paints the row and logs its errors, also when Start All was never pressed.
+            timer1.Start();
         }
 
         private void cMS_ListView_Item_Stop_Click(object sender, EventArgs e)
