@@ -10,6 +10,7 @@ namespace Pinger2009
         private System.Windows.Forms.DataGridViewTextBoxColumn col_ip;
         private System.Windows.Forms.DataGridViewTextBoxColumn col_desc;
         private System.Windows.Forms.Button btn_start;
+        private System.Windows.Forms.Button btn_options;
 
         private void InitializeComponent()
         {
@@ -17,6 +18,7 @@ namespace Pinger2009
             this.col_ip = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.col_desc = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.btn_start = new System.Windows.Forms.Button();
+            this.btn_options = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).BeginInit();
             this.SuspendLayout();
             // 
@@ -56,11 +58,23 @@ namespace Pinger2009
             this.btn_start.UseVisualStyleBackColor = true;
             this.btn_start.Click += new System.EventHandler(this.btn_start_Click);
             // 
+            // btn_options
+            // 
+            this.btn_options.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btn_options.Location = new System.Drawing.Point(12, 178);
+            this.btn_options.Name = "btn_options";
+            this.btn_options.Size = new System.Drawing.Size(131, 42);
+            this.btn_options.TabIndex = 2;
+            this.btn_options.Text = "Options";
+            this.btn_options.UseVisualStyleBackColor = true;
+            this.btn_options.Click += new System.EventHandler(this.btn_options_Click);
+            // 
             // ip_form
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(379, 232);
+            this.Controls.Add(this.btn_options);
             this.Controls.Add(this.btn_start);
             this.Controls.Add(this.dataGridView1);
             this.Name = "ip_form";
@@ -88,6 +102,11 @@ namespace Pinger2009
             }
             new Pinger2009(dataGridView1).Show();
             this.Hide();
+        }
+
+        private void btn_options_Click(object sender, EventArgs e)
+        {
+            new options_form().ShowDialog();
         }
     }
 }
