@@ -114,6 +114,7 @@ namespace Pinger2009.Tests
 
             Registry.CurrentUser.OpenSubKey(@"Software\Pinger2009", true).SetValue("TTL", "x");
             Assert.Equal(new[] { "Options corrupted" }, Boxes(OptionsVars.GetFromRegistry));
+            OptionsVars.WriteToRegistry();
 
             DataGridView grid = new ip_form().dataGridView1;
             Assert.Equal(new[] { "IP Address", "Description" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
