@@ -444,6 +444,8 @@ namespace Pinger2009
 
         private void Pinger2009_FormClosed(object sender, FormClosedEventArgs e)
         {
+            // Under Mono, a tray icon still shown at exit makes its finalizer crash the process.
+            notifyIcon1.Visible = false;
             logForm.Close();
             Application.ExitThread();
         }
