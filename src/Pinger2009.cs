@@ -473,9 +473,10 @@ namespace Pinger2009
 
         private void Pinger2009_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Only the Exit path stops the pings and lets the form close. Otherwise both windows
-            // are hidden, the close is cancelled, and the app keeps running in the tray.
-            if (ByNotiyIcon)
+            // Only the Exit path and a Windows logoff or shutdown stop the pings and let the form
+            // close. Otherwise both windows are hidden, the close is cancelled, and the app keeps
+            // running in the tray.
+            if (ByNotiyIcon || e.CloseReason == CloseReason.WindowsShutDown)
             {
                 foreach (IPPackage ipp in ips)
                 {

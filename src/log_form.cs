@@ -45,6 +45,9 @@ namespace Pinger2009
 
         private void log_form_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // A Windows logoff or shutdown closes the log for real.
+            if (e.CloseReason == CloseReason.WindowsShutDown)
+                return;
             // The close box only hides the log, so Show/Hide Log can bring it back.
             this.Hide();
             e.Cancel = true;

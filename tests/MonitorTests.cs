@@ -240,6 +240,12 @@ namespace Pinger2009.Tests
             Assert.False(p.Visible || Get<Form>(p, "logForm").Visible);
             Click(p, "showToolStripMenuItem");
             Assert.True(p.Visible);
+            // A Windows logoff or shutdown is let through by both windows.
+            FormClosingEventArgs shutdown = new FormClosingEventArgs(CloseReason.WindowsShutDown, false);
+            MethodInfo onClosing = typeof(Form).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance);
+            onClosing.Invoke(p, new object[] { shutdown });
+            onClosing.Invoke(Get<Form>(p, "logForm"), new object[] { shutdown });
+            Assert.False(shutdown.Cancel);
         }
 
         [Fact]
