@@ -18,14 +18,16 @@ namespace Pinger2009
 			{
 				// CreateSubKey opens the key if it already exists, so repeated saves overwrite the
 				// same values.
-				RegistryKey key = Registry.CurrentUser.OpenSubKey("Software",true).CreateSubKey(Properties.Resources.AppName);
-				key.SetValue("LoopPeriod", LoopPeriod.ToString(), RegistryValueKind.String);
-				key.SetValue("PacketSize", PacketSize.ToString(), RegistryValueKind.String);
-				key.SetValue("TTL", TTL.ToString(), RegistryValueKind.String);
-				// Stored as "True" or "False", which Boolean.Parse reads back.
-				key.SetValue("Log", Log.ToString(), RegistryValueKind.String);
-				key.SetValue("TimeOut", TimeOut.ToString(), RegistryValueKind.String);
-                key.Close();
+				using (RegistryKey software = Registry.CurrentUser.OpenSubKey("Software",true))
+				using (RegistryKey key = software.CreateSubKey(Properties.Resources.AppName))
+				{
+					key.SetValue("LoopPeriod", LoopPeriod.ToString(), RegistryValueKind.String);
+					key.SetValue("PacketSize", PacketSize.ToString(), RegistryValueKind.String);
+					key.SetValue("TTL", TTL.ToString(), RegistryValueKind.String);
+					// Stored as "True" or "False", which Boolean.Parse reads back.
+					key.SetValue("Log", Log.ToString(), RegistryValueKind.String);
+					key.SetValue("TimeOut", TimeOut.ToString(), RegistryValueKind.String);
+				}
             }
 			catch (Exception e)
 			{
@@ -41,10 +43,11 @@ namespace Pinger2009
 		{
 			try
 			{
-				RegistryKey key = Registry.CurrentUser.OpenSubKey("Software");
+				RegistryKey software = Registry.CurrentUser.OpenSubKey("Software");
 				// The outer catch reports a missing "Software" key, since the call would then run
 				// on null.
-				key = key.OpenSubKey(Properties.Resources.AppName);
+				RegistryKey key = software.OpenSubKey(Properties.Resources.AppName);
+				software.Close();
 				if (key != null)
 				{
 					// Values parsed before a failure stay assigned, so a partly corrupt key leaves

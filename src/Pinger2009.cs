@@ -460,7 +460,10 @@ namespace Pinger2009
             else
             {
                 IsSoundEnabled = true;
-                btn_sound.Font = new System.Drawing.Font(btn_sound.Font, FontStyle.Regular);
+                // Back to the inherited font; the strikeout copy is disposed so toggling leaks none.
+                System.Drawing.Font strikeout = btn_sound.Font;
+                btn_sound.ResetFont();
+                strikeout.Dispose();
             }
         }
 
