@@ -107,7 +107,7 @@ namespace Pinger2009
             this.exitToolStripMenuItem.ShortcutKeyDisplayString = "";
             this.exitToolStripMenuItem.Size = new System.Drawing.Size(78, 22);
             this.exitToolStripMenuItem.Text = "Exit";
-            this.exitToolStripMenuItem.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
             // 
             // cMS_ListView
             // 
@@ -303,7 +303,7 @@ namespace Pinger2009
             }
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Marks this close as a real exit. Every other close only hides the windows, in
             // FormClosing.
