@@ -40,7 +40,7 @@ namespace Pinger2009
 
         public bool IsSoundEnabled;
         public bool AllPinging;
-        private Boolean ByNotiyIcon;
+        private Boolean ByNotifyIcon;
 
         protected override void Dispose(bool disposing)
         {
@@ -274,7 +274,7 @@ namespace Pinger2009
             // shares that single thread.
             ThreadPool.SetMaxThreads(1, 1);
             ThreadPool.SetMinThreads(1, 1);
-            ByNotiyIcon = false;
+            ByNotifyIcon = false;
 
             IsSoundEnabled = true;
 
@@ -307,7 +307,7 @@ namespace Pinger2009
         {
             // Marks this close as a real exit. Every other close only hides the windows, in
             // FormClosing.
-            ByNotiyIcon = true;
+            ByNotifyIcon = true;
             this.Close();
         }
 
@@ -479,7 +479,7 @@ namespace Pinger2009
             // Only the Exit path and a Windows logoff or shutdown stop the pings and let the form
             // close. Otherwise both windows are hidden, the close is cancelled, and the app keeps
             // running in the tray.
-            if (ByNotiyIcon || e.CloseReason == CloseReason.WindowsShutDown)
+            if (ByNotifyIcon || e.CloseReason == CloseReason.WindowsShutDown)
             {
                 foreach (IPPackage ipp in ips)
                 {
