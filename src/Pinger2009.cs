@@ -33,7 +33,7 @@ namespace Pinger2009
         private System.Windows.Forms.CheckBox cb_ignore;
         private System.Windows.Forms.Button btn_help;
 
-        private delegate void Log(string IPpackage);
+        private delegate void Log(string message);
         private log_form logForm;
         private IPPackage[] ips;
         private object locker;
@@ -351,16 +351,16 @@ namespace Pinger2009
             }
         }
 
-        private void log(string IPpackage)
+        private void log(string message)
         {
             if (logForm.InvokeRequired)
             {
-                logForm.Invoke(new Log(this.log), new object[] { IPpackage });
+                logForm.Invoke(new Log(this.log), new object[] { message });
             }
             else
             {
                 logForm.AddEntry(DateTime.Now.ToLongDateString() + "--" + DateTime.Now.ToLongTimeString() + "--"
-                    + IPpackage + "\n");
+                    + message + "\n");
             }
             // Serializes appends so lines from concurrent callers do not interleave in the file.
             lock (locker)
@@ -372,7 +372,7 @@ namespace Pinger2009
                 {
                     StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.Unicode);
                     sw.WriteLine(DateTime.Now.ToLongDateString() + " -- " + DateTime.Now.ToLongTimeString() + " -- " 
-                        + IPpackage);
+                        + message);
                     sw.Close();
                 }
             }
